@@ -1,0 +1,63 @@
+using System;
+using System.Drawing;
+using System.Runtime.InteropServices;
+using System.Windows.Media.Imaging;
+
+namespace Install.Core.Common
+{
+    public static class IconExt
+    {
+        [DllImport("User32.dll", EntryPoint = "PrivateExtractIcons")]
+        public static extern int PrivateExtractIcons(string lpszFile, int nIconIndex, int cxIcon, int cyIcon, IntPtr[] phicon, int[] piconid, int nIcons, int flags);
+
+        [DllImport("User32.dll", EntryPoint = "DestroyIcon")]
+        public static extern bool DestroyIcon(IntPtr hIcon);
+
+        public static bool SaveIcon(string exePath, string outFolder)
+        {
+            if (!System.IO.Directory.Exists(outFolder)) System.IO.Directory.CreateDirectory(outFolder);
+            string name = System.IO.Path.GetFileNameWithoutExtension(exePath);
+            string path = outFolder + "\\" + name + ".png";
+            if (System.IO.File.Exists(path)) return true;
+
+            int xxx = PrivateExtractIcons(exePath, 0, 0, 0, null, null, 0, 0);
+            if (xxx <= 0) return false;
+            xxx = 1;
+            IntPtr[] icons = new IntPtr[xxx];
+            int[] ids = new int[xxx];
+            int count = PrivateExtractIcons(exePath, 0, 256, 256, icons, ids, xxx, 0);
+            if (count != xxx) return false;
+            if (icons[0] == IntPtr.Zero) return false;
+            using (Icon icon = Icon.FromHandle(icons[0]))
+            {
+                using (Bitmap bmp = icon.ToBitmap())
+                {
+                    bmp.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+                }
+            }
+            DestroyIcon(icons[0]);
+            return true;
+        }
+
+        public static BitmapSource GetIcon(string exePath)
+        {
+            int xxx = PrivateExtractIcons(exePath, 0, 0, 0, null, null, 0, 0);
+            if (xxx <= 0) return null;
+            xxx = 1;
+            IntPtr[] icons = new IntPtr[xxx];
+            int[] ids = new int[xxx];
+            int count = PrivateExtractIcons(exePath, 0, 256, 256, icons, ids, xxx, 0);
+            if (count != xxx) return null;
+            if (icons[0] == IntPtr.Zero) return null;
+            using (Icon icon = Icon.FromHandle(icons[0]))
+            {
+                using (Bitmap bmp = icon.ToBitmap())
+                {
+                    var bit = bmp.CreateBitmapSource();
+                    DestroyIcon(icons[0]);
+                    return bit;
+                }
+            }
+        }
+    }
+}
