@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace Install.Core.Common.Tests
@@ -11,6 +14,28 @@ namespace Install.Core.Common.Tests
 
             Assert.Equal("out\n", output);
             Assert.Equal("err\n", error);
+        }
+
+        [Fact]
+        public void RunExeStartsAProgramInItsOwnFolder()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "cmd-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string script = Path.Combine(dir, "start.sh");
+            File.WriteAllText(script, "#!/bin/sh\npwd > started.tmp && mv started.tmp started.txt\n");
+            CMD.RunExe("/bin/chmod", "+x " + script, out _, out _);
+            try
+            {
+                CMD.RunExe(script);
+
+                string started = Path.Combine(dir, "started.txt");
+                for (int i = 0; i < 100 && !File.Exists(started); i++) Thread.Sleep(50);
+                Assert.Equal(dir + "\n", File.ReadAllText(started));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
     }
 }

@@ -11,22 +11,33 @@ namespace Install.Core.Common.Tests
     {
         private const string RunKey = "Software\\Microsoft\\Windows\\CurrentVersion\\Run";
         private readonly string root = Path.Combine(Path.GetTempPath(), "install-" + Guid.NewGuid().ToString("N"));
-        private readonly bool runCreated;
+        private readonly string[] created = { FirstMissing(RunKey), FirstMissing("Software\\SolteTra") };
 
         // Windows always has the Run key; Mono's registry starts without it, so the host's part is done here.
         public InstallInfoHelperTests()
         {
-            using (RegistryKey run = Registry.CurrentUser.OpenSubKey(RunKey))
-            {
-                runCreated = run == null;
-            }
-            if (runCreated) Registry.CurrentUser.CreateSubKey(RunKey).Close();
+            Registry.CurrentUser.CreateSubKey(RunKey).Close();
         }
 
         public void Dispose()
         {
-            if (runCreated) Registry.CurrentUser.DeleteSubKeyTree(RunKey);
+            foreach (string key in created.Where(k => k != null)) Registry.CurrentUser.DeleteSubKeyTree(key, false);
             if (Directory.Exists(root)) Directory.Delete(root, true);
+        }
+
+        // The outermost key of path that is missing: the test deletes it again to leave the registry as it was.
+        private static string FirstMissing(string path)
+        {
+            string[] parts = path.Split('\\');
+            for (int i = 1; i <= parts.Length; i++)
+            {
+                string key = string.Join("\\", parts, 0, i);
+                using (RegistryKey found = Registry.CurrentUser.OpenSubKey(key))
+                {
+                    if (found == null) return key;
+                }
+            }
+            return null;
         }
 
         private InstallInfo Install(string name, string exe)
