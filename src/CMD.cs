@@ -16,8 +16,9 @@ namespace Install.Core.Common
                 process.StartInfo.RedirectStandardOutput = true;
                 process.StartInfo.RedirectStandardError = true;
                 process.Start();
+                var errorRead = process.StandardError.ReadToEndAsync();
                 output = process.StandardOutput.ReadToEnd();
-                error = process.StandardError.ReadToEnd();
+                error = errorRead.Result;
                 process.WaitForExit();
                 process.Close();
             }

@@ -11,12 +11,13 @@ namespace Install.Core.Common
     {
         public static byte[] HttpDownload(string url)
         {
+            HttpWebResponse rsp = null;
             try
             {
                 MemoryStream ms = new MemoryStream(); //存储目标图片的内存流，最后转为字节返回。
 
                 HttpWebRequest req = WebRequest.Create(url) as HttpWebRequest;
-                HttpWebResponse rsp = req.GetResponse() as HttpWebResponse;
+                rsp = req.GetResponse() as HttpWebResponse;
                 Stream stream = rsp.GetResponseStream();
                 long length = rsp.ContentLength; //图片的字节大小
                 int offset = 0;
@@ -40,6 +41,10 @@ namespace Install.Core.Common
                 Console.WriteLine(e);
                 return null;
             }
+            finally
+            {
+                rsp?.Close();
+            }
         }
 
         public static bool BreakpointDownload(string url, string path, string md5, Action<long> totalSizeChanged = null, Action<long> currSizeChanged = null, Action<long> speedChanged = null, Action<int> elapsedTimeSecChanged = null, Action<int> remainingTimeSecChanged = null)
@@ -50,7 +55,7 @@ namespace Install.Core.Common
             {
                 StreamReader sr = new StreamReader(md5Path, Encoding.UTF8);
                 string content = sr.ReadLine();
-                content = content.Trim();
+                content = content?.Trim();
                 sr.Close();
                 if (md5 == content)
                 {
@@ -114,15 +119,17 @@ namespace Install.Core.Common
             {
                 if (File.Exists(path)) return true;
             }
+            FileStream tempfile = null;
+            HttpWebResponse rsp = null;
             try
             {
                 HttpWebRequest req = WebRequest.Create(url) as HttpWebRequest;
-                FileStream tempfile = new FileStream(tempPath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
-                req.AddRange(Convert.ToInt32(tempfile.Length));//断点续传的核心，设置远程访问文件流的起始位置
+                tempfile = new FileStream(tempPath, FileMode.Append, FileAccess.Write, FileShare.ReadWrite);
+                req.AddRange(tempfile.Length);//断点续传的核心，设置远程访问文件流的起始位置
                 Stopwatch sw = new Stopwatch();
                 sw.Start();
                 int elapsedTime = 0;
-                HttpWebResponse rsp = req.GetResponse() as HttpWebResponse;
+                rsp = req.GetResponse() as HttpWebResponse;
                 Stream stream = rsp.GetResponseStream();
                 long speed = 0;
                 long currSize = 0;
@@ -150,8 +157,11 @@ namespace Install.Core.Common
                         elapsedTimeSecChanged?.Invoke(elapsedTime);
                         speed = (long)(currSize / sw.Elapsed.TotalSeconds);
                         speedChanged?.Invoke(speed);
-                        int remainingTimeSec = (int)((totalSize - currentTotalSize) / speed);
-                        remainingTimeSecChanged?.Invoke(remainingTimeSec);
+                        if (speed > 0)
+                        {
+                            int remainingTimeSec = (int)((totalSize - currentTotalSize) / speed);
+                            remainingTimeSecChanged?.Invoke(remainingTimeSec);
+                        }
                     }
                     tempfile.Write(buffer, 0, len);
                 }
@@ -163,6 +173,11 @@ namespace Install.Core.Common
             catch (Exception e)
             {
                 throw e;
+            }
+            finally
+            {
+                tempfile?.Close();
+                rsp?.Close();
             }
         }
     }

@@ -28,14 +28,20 @@ namespace Install.Core.Common
             int count = PrivateExtractIcons(exePath, 0, 256, 256, icons, ids, xxx, 0);
             if (count != xxx) return false;
             if (icons[0] == IntPtr.Zero) return false;
-            using (Icon icon = Icon.FromHandle(icons[0]))
+            try
             {
-                using (Bitmap bmp = icon.ToBitmap())
+                using (Icon icon = Icon.FromHandle(icons[0]))
                 {
-                    bmp.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+                    using (Bitmap bmp = icon.ToBitmap())
+                    {
+                        bmp.Save(path, System.Drawing.Imaging.ImageFormat.Png);
+                    }
                 }
             }
-            DestroyIcon(icons[0]);
+            finally
+            {
+                DestroyIcon(icons[0]);
+            }
             return true;
         }
 

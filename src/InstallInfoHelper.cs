@@ -25,6 +25,7 @@ namespace Install.Core.Common
                 string exePath = item.GetValue("ExePath") as string;
                 string installPath = item.GetValue("InstallPath") as string;
                 string name = item.GetValue("Name") as string;
+                item.Close();
                 if (exePath == null || installPath == null || name == null)
                 {
                     continue;
@@ -47,6 +48,7 @@ namespace Install.Core.Common
                 installItem.IsAutoRun = CheckAutoRun(installItem);
                 installItems.Add(installItem);
             }
+            fly.Close();
             return installItems;
         }
 

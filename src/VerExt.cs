@@ -70,7 +70,7 @@ namespace Install.Core.Common
         public static int[] String2Version(string version)
         {
             int[] version3 = new int[3];
-            System.Text.RegularExpressions.Regex reg1 = new System.Text.RegularExpressions.Regex("(\\d*).(\\d*).(\\d*)");
+            System.Text.RegularExpressions.Regex reg1 = new System.Text.RegularExpressions.Regex("(\\d+)\\.(\\d+)\\.(\\d+)");
             System.Text.RegularExpressions.Match mt = reg1.Match(version);
             if (mt.Success)
             {

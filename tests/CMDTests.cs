@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Install.Core.Common.Tests
@@ -8,12 +9,20 @@ namespace Install.Core.Common.Tests
     public class CMDTests
     {
         [Fact]
-        public void RunExeReadsOutputAndErrorApart()
+        public async Task RunExeReadsOutputAndErrorApart()
         {
             CMD.RunExe("/bin/sh", "-c \"echo out; echo err 1>&2\"", out string output, out string error);
 
             Assert.Equal("out\n", output);
             Assert.Equal("err\n", error);
+
+            var flood = Task.Run(() =>
+            {
+                CMD.RunExe("/bin/sh", "-c \"head -c 100000 /dev/zero 1>&2; echo out\"", out string floodOutput, out string floodError);
+                return floodOutput + floodError.Length;
+            });
+            Assert.Same(flood, await Task.WhenAny(flood, Task.Delay(TimeSpan.FromSeconds(30))));
+            Assert.Equal("out\n100000", await flood);
         }
 
         [Fact]

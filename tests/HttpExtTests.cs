@@ -107,5 +107,18 @@ namespace Install.Core.Common.Tests
 
             Assert.False(File.Exists(path));
         }
+
+        [Fact]
+        public void BreakpointDownloadGetsPastAnEmptyMd5FileAndAFailedRequest()
+        {
+            string path = Path.Combine(dir, "file.bin");
+            File.WriteAllText(path + ".md5", "");
+
+            Assert.Throws<WebException>(() => HttpExt.BreakpointDownload("http://127.0.0.1:" + FreePort() + "/file.bin", path, BodyMd5));
+            new FileStream(path + ".temp", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
+
+            Assert.True(HttpExt.BreakpointDownload(url + "file.bin", path, BodyMd5));
+            Assert.Equal(Body, File.ReadAllBytes(path));
+        }
     }
 }

@@ -13,6 +13,7 @@ namespace Install.Core.Common.Tests
             Assert.Equal(-1, VerExt.VersionCompare("1.1.9", "1.1.10"));
             Assert.Equal(0, VerExt.VersionCompare("1.2.3", "1.2.3"));
             Assert.Equal(-1, VerExt.VersionCompare("", "0.0.0"));
+            Assert.Equal(-1, VerExt.VersionCompare("1.0", "1.0.1"));
             Assert.Equal(new[] { 1, 10, 0 }, VerExt.String2Version("1.10.0"));
         }
 
