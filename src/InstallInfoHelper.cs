@@ -11,8 +11,8 @@ namespace Install.Core.Common
         public static List<InstallInfo> GetInstallInfos()
         {
             List<InstallInfo> installItems = new List<InstallInfo>();
-            RegistryKey localMachine = Registry.CurrentUser;
-            RegistryKey fly = localMachine.OpenSubKey("Software\\SolteTra");
+            RegistryKey currentUser = Registry.CurrentUser;
+            RegistryKey fly = currentUser.OpenSubKey("Software\\SolteTra");
             if (fly == null)
             {
                 return installItems;
@@ -82,11 +82,11 @@ namespace Install.Core.Common
 
         public static bool SetInstallInfo(InstallInfo item)
         {
-            RegistryKey localMachine = Registry.CurrentUser;
-            RegistryKey fly = localMachine.OpenSubKey("Software\\SolteTra\\" + item.KeyName, true);
+            RegistryKey currentUser = Registry.CurrentUser;
+            RegistryKey fly = currentUser.OpenSubKey("Software\\SolteTra\\" + item.KeyName, true);
             if (fly == null)
             {
-                fly = localMachine.CreateSubKey("Software\\SolteTra\\" + item.KeyName, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                fly = currentUser.CreateSubKey("Software\\SolteTra\\" + item.KeyName, RegistryKeyPermissionCheck.ReadWriteSubTree);
             }
             fly.SetValue("Name", item.Name);
             fly.SetValue("ExePath", item.ExePath);
@@ -98,22 +98,22 @@ namespace Install.Core.Common
 
         public static void RemoveInstallInfo(InstallInfo item)
         {
-            RegistryKey localMachine = Registry.CurrentUser;
-            localMachine.DeleteSubKey("Software\\SolteTra\\" + item.KeyName, false);
+            RegistryKey currentUser = Registry.CurrentUser;
+            currentUser.DeleteSubKey("Software\\SolteTra\\" + item.KeyName, false);
         }
 
         public static void SetAutoRun(InstallInfo item)
         {
-            RegistryKey localMachine = Registry.CurrentUser;
-            RegistryKey reg = localMachine.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            RegistryKey currentUser = Registry.CurrentUser;
+            RegistryKey reg = currentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             reg.SetValue(item.KeyName, item.ShortcutPath);
             reg.Close();
         }
 
         public static bool CheckAutoRun(InstallInfo item)
         {
-            RegistryKey localMachine = Registry.CurrentUser;
-            RegistryKey reg = localMachine.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run");
+            RegistryKey currentUser = Registry.CurrentUser;
+            RegistryKey reg = currentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run");
             object itemInfo = reg.GetValue(item.KeyName);
             reg.Close();
             if (string.IsNullOrEmpty(itemInfo as string)) return false;
@@ -122,8 +122,8 @@ namespace Install.Core.Common
 
         public static void RemoveAutoRun(InstallInfo item)
         {
-            RegistryKey localMachine = Registry.CurrentUser;
-            RegistryKey reg = localMachine.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run", true);
+            RegistryKey currentUser = Registry.CurrentUser;
+            RegistryKey reg = currentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Run", true);
             reg.DeleteValue(item.KeyName, false);
             reg.Close();
         }
