@@ -20,13 +20,13 @@ namespace Install.Core.Common
             string path = outFolder + "\\" + name + ".png";
             if (System.IO.File.Exists(path)) return true;
 
-            int xxx = PrivateExtractIcons(exePath, 0, 0, 0, null, null, 0, 0);
-            if (xxx <= 0) return false;
-            xxx = 1;
-            IntPtr[] icons = new IntPtr[xxx];
-            int[] ids = new int[xxx];
-            int count = PrivateExtractIcons(exePath, 0, 256, 256, icons, ids, xxx, 0);
-            if (count != xxx) return false;
+            int iconCount = PrivateExtractIcons(exePath, 0, 0, 0, null, null, 0, 0);
+            if (iconCount <= 0) return false;
+            iconCount = 1;
+            IntPtr[] icons = new IntPtr[iconCount];
+            int[] ids = new int[iconCount];
+            int count = PrivateExtractIcons(exePath, 0, 256, 256, icons, ids, iconCount, 0);
+            if (count != iconCount) return false;
             if (icons[0] == IntPtr.Zero) return false;
             try
             {
@@ -47,13 +47,13 @@ namespace Install.Core.Common
 
         public static BitmapSource GetIcon(string exePath)
         {
-            int xxx = PrivateExtractIcons(exePath, 0, 0, 0, null, null, 0, 0);
-            if (xxx <= 0) return null;
-            xxx = 1;
-            IntPtr[] icons = new IntPtr[xxx];
-            int[] ids = new int[xxx];
-            int count = PrivateExtractIcons(exePath, 0, 256, 256, icons, ids, xxx, 0);
-            if (count != xxx) return null;
+            int iconCount = PrivateExtractIcons(exePath, 0, 0, 0, null, null, 0, 0);
+            if (iconCount <= 0) return null;
+            iconCount = 1;
+            IntPtr[] icons = new IntPtr[iconCount];
+            int[] ids = new int[iconCount];
+            int count = PrivateExtractIcons(exePath, 0, 256, 256, icons, ids, iconCount, 0);
+            if (count != iconCount) return null;
             if (icons[0] == IntPtr.Zero) return null;
             using (Icon icon = Icon.FromHandle(icons[0]))
             {
