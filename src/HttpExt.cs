@@ -19,14 +19,10 @@ namespace Install.Core.Common
                 HttpWebRequest req = WebRequest.Create(url) as HttpWebRequest;
                 rsp = req.GetResponse() as HttpWebResponse;
                 Stream stream = rsp.GetResponseStream();
-                long length = rsp.ContentLength; //图片的字节大小
-                int offset = 0;
                 byte[] buffer = new byte[1024];
                 int len = stream.Read(buffer, 0, buffer.Length);
                 while (len > 0)
                 {
-                    offset += len;
-
                     ms.Write(buffer, 0, len);//写入收到的内存流
                     len = stream.Read(buffer, 0, buffer.Length);
                 }
