@@ -22,7 +22,7 @@ namespace Install.Core.Common.Example
             {
                 Console.WriteLine("Updating " + packs.InstallZipVersion + " to " + newest.InstallZipVersion);
                 HttpExt.BreakpointDownload(newest.InstallZipUrl, packs.DefaultNewestInstallZipPath, true);
-                SeverZipExt.Uncompress(packs.DefaultNewestInstallZipPath, packs.DefaultInstallPath);
+                SevenZipExt.Uncompress(packs.DefaultNewestInstallZipPath, packs.DefaultInstallPath);
             }
             foreach (InstallInfo info in InstallInfoHelper.GetInstallInfosFromPath(packs))
             {

@@ -1,4 +1,4 @@
-// Stand-in for SevenZipSharp, which no registry here serves: only the members SeverZipExt calls.
+// Stand-in for SevenZipSharp, which no registry here serves: only the members SevenZipExt calls.
 // The unpacking is handed on to SharpCompress, so no native 7z library is loaded.
 using System;
 using System.IO;

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace Install.Core.Common
 {
-    public static class SeverZipExt
+    public static class SevenZipExt
     {
         public static void Uncompress(string path_7z, string dstPath)
         {

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Install.Core.Common.Tests
 {
-    public class SeverZipExtTests
+    public class SevenZipExtTests
     {
         [Fact]
         public void UncompressReplacesTheTargetFolderWithTheArchive()
@@ -14,7 +14,7 @@ namespace Install.Core.Common.Tests
             File.WriteAllText(Path.Combine(target, "old.txt"), "old");
             try
             {
-                SeverZipExt.Uncompress(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "sample.7z"), target);
+                SevenZipExt.Uncompress(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "sample.7z"), target);
 
                 Assert.Equal("hello from 7z\n", File.ReadAllText(Path.Combine(target, "sub", "file.txt")));
                 Assert.False(File.Exists(Path.Combine(target, "old.txt")));
